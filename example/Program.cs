@@ -53,7 +53,7 @@ public static class Program
             default:
                 return "commands: click X Y, touch X Y, axis V, wait N, press NAME";
         }
-        for (int i = 0; i < (w[0] == "wait" ? x : 1); i++)
+        for (int i = 0; i < (w[0] == "wait" ? Math.Max(x, 1) : 1); i++)
         {
             Engine.Frame();
         }
@@ -126,7 +126,7 @@ public static class Program
     public static void BuildGame()
     {
         background = new Material();
-        // The UI comes before the player, so that the player's background offset is the one that stays.
+        // The UI comes before the player, so that the player's background offset stays.
         GameObject ui = Make("UI"), death = Make("DeathScreen", ui), prefabs = Make("Prefabs", null, false);
         Text info = Add<Text>(Make("Info", death));
         GameObject restart = AddButton("Restart", death, () => UI.main.Restart()).gameObject, home = AddButton("Home", death, () => UI.main.Home()).gameObject;

@@ -15,10 +15,10 @@ public class HideInInspector : Attribute { }
 public record struct Vector2(float x, float y)
 {
     public static Vector2 zero => new();
-    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
+    public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
+    public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
+    public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
+    public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
 }
 
 public record struct Vector3(float x, float y, float z)
@@ -27,17 +27,17 @@ public record struct Vector3(float x, float y, float z)
     public static Vector3 zero => new();
     public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
     public Vector3 normalized => this * (1 / magnitude);
-    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-    public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-    public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
+    public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
+    public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
     public override string ToString() => $"({x:0.00}, {y:0.00})";
 }
 
 public record struct Color(float r, float g, float b, float a)
 {
-    public static Color white => new Color(1, 1, 1, 1);
-    public static Color red => new Color(1, 0, 0, 1);
+    public static Color white => new(1, 1, 1, 1);
+    public static Color red => new(1, 0, 0, 1);
 }
 
 public static class Mathf
@@ -285,7 +285,7 @@ public static class Physics2D
         return hit;
     }
 
-    // Bodies fall and move by their velocity; a falling body that meets a box is held on its top.
+    // Bodies fall; a falling body that meets a box is held on its top.
     internal static void Step()
     {
         foreach (Rigidbody2D body in Engine.Active<Rigidbody2D>())

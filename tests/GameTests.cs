@@ -76,10 +76,11 @@ public class GameTests
     [Fact]
     public void ClickOnPlatformHooksAndPullsThePlayer()
     {
-        Play(() => Hook("plain", 0));
+        Play(() => Hook("plain", 1));
         LineRenderer line = Get<LineRenderer>("Player");
+        Vector3 hook = Find("Hook").transform.position;
         Assert.True(Player.clicks == 1 && line.enabled && !Get<Rigidbody2D>("Player").simulated);
-        Assert.Equal(new[] { new Vector3(0, 1.5f), Find("Hook").transform.position }, line.points);
+        Assert.Equal(new[] { Vector3.Lerp(new Vector3(0, 1.5f), hook, 5 * Time.deltaTime), hook }, line.points);
         Run("wait 40");
         Assert.True(Me.position.y == 9.5f && !line.enabled && Player.height == 9);
     }
@@ -160,7 +161,7 @@ public class GameTests
     [Fact]
     public void PlatformsMoveAndFadeUntilThePlayerDies()
     {
-        // A moving level leaves its slots, 5 apart, in its first frame.
+        // A moving level leaves its slots, 5 apart.
         Transform moving = null;
         Play(() => (moving = GameObject.all.FirstOrDefault(o => o.GetComponent<Object>() != null && o.transform.position.x % 5 != 0)?.transform) != null);
         SpriteRenderer fader = GameObject.all.Last(o => o.name == "fader").GetComponent<SpriteRenderer>();
