@@ -8,7 +8,7 @@ public record struct Scene(string name);
 
 public static class SceneManager
 {
-    public static Dictionary<string, Action> builders = new Dictionary<string, Action>();
+    public static Dictionary<string, Action> builders = new();
     internal static string requested;
     static Scene active;
 

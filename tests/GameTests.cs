@@ -10,16 +10,20 @@ public class GameTests
     static GameObject Find(string name) => Program.Find(name);
     static T Get<T>(string name) => Find(name).GetComponent<T>();
     static Transform Me => Find("Player").transform;
-    static string Run(params string[] lines) => lines.Select(Program.Run).ToArray()[^1];
+    static void Run(params string[] lines) => Array.ForEach(lines, line => Program.Run(line));
 
-    static void Play(Func<bool> until = null)
+    static void Play(Func<bool> ready = null)
     {
-        do
+        for (int i = 0; i < 200; i++)
         {
             Program.Open();
             Run("press Play");
+            if (ready?.Invoke() != false)
+            {
+                return;
+            }
         }
-        while (until?.Invoke() == false);
+        Assert.Fail("no game was ready");
     }
 
     // Clicks a platform of the kind on the still level above; false when none is in reach.
@@ -138,12 +142,11 @@ public class GameTests
     [Fact]
     public void AdsHideRestartAndHomeUntilTheAdEnds()
     {
-        do
+        Play(() =>
         {
-            Play();
             Fall();
-        }
-        while (Find("Restart").activeSelf);
+            return !Find("Restart").activeSelf;
+        });
         Assert.False(Find("Home").activeSelf);
         Run("wait 65");
         Assert.True(Find("Restart").activeSelf && Find("Home").activeSelf);
