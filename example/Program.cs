@@ -1,4 +1,4 @@
-// The host's part: builds the scenes as their files would, loads "Start" and plays frames from typed commands.
+// The host's part: builds the scenes, loads "Start" and plays typed commands.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -126,7 +126,7 @@ public static class Program
     public static void BuildGame()
     {
         background = new Material();
-        // The UI comes before the player, so that the player's background offset stays.
+        // The UI first, so that the player's background offset is set last.
         GameObject ui = Make("UI"), death = Make("DeathScreen", ui), prefabs = Make("Prefabs", null, false);
         Text info = Add<Text>(Make("Info", death));
         GameObject restart = AddButton("Restart", death, () => UI.main.Restart()).gameObject, home = AddButton("Home", death, () => UI.main.Home()).gameObject;

@@ -27,9 +27,13 @@ public class Ads : MonoBehaviour
         if (UnityEngine.Random.Range(0, 2) == 1)
         {
             yield return new WaitForSecondsRealtime(1);
-            yield return new WaitUntil(() => Advertisement.IsReady());
-            Advertisement.Show();
-            yield return new WaitUntil(() => !Advertisement.isShowing);
+            float giveUp = Time.realtimeSinceStartup + 5;
+            yield return new WaitUntil(() => Advertisement.IsReady() || Time.realtimeSinceStartup > giveUp);
+            if (Advertisement.IsReady())
+            {
+                Advertisement.Show();
+                yield return new WaitUntil(() => !Advertisement.isShowing);
+            }
 
         }
 

@@ -1,9 +1,10 @@
-// Stand-in for the ad service: always ready; Show says on the console that an ad is shown, and it ends at once.
+// Stand-in for the ad service: ready unless a test says not; an ad is a line on the console and ends at once.
 namespace UnityEngine.Advertisements;
 
 public static class Advertisement
 {
     public static bool isShowing => false;
-    public static bool IsReady() => true;
+    public static bool ready = true;
+    public static bool IsReady() => ready;
     public static void Show() => System.Console.WriteLine("An ad is shown.");
 }

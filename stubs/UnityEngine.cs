@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: what the scripts call, and what the host needs to build scenes and run frames.
+// Stand-in for the Unity engine: what the scripts and the host call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,6 +54,7 @@ public static class Random
 public static class Time
 {
     public static float time, deltaTime = 1 / 60f;
+    public static float realtimeSinceStartup => time;
 }
 
 public static class PlayerPrefs
@@ -163,7 +164,6 @@ public class MonoBehaviour : Behaviour
         return copy;
     }
 
-    // Goes at once, with its children.
     public static void Destroy(GameObject obj)
     {
         obj.transform.parent = null;
@@ -267,7 +267,6 @@ public static class Physics2D
 {
     static IEnumerable<BoxCollider2D> Boxes() => Engine.Active<BoxCollider2D>().Where(b => b.enabled);
 
-    // The nearest box along the ray, passing over the boxes that hold the origin.
     public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
     {
         Vector2 d = ((Vector3)direction).normalized;

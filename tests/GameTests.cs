@@ -1,13 +1,14 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Program;
 
 public class GameTests
 {
-    static GameObject Find(string name) => Program.Find(name);
     static T Get<T>(string name) => Find(name).GetComponent<T>();
     static Transform Me => Find("Player").transform;
     static void Run(params string[] lines) => Array.ForEach(lines, line => Program.Run(line));
@@ -16,7 +17,7 @@ public class GameTests
     {
         for (int i = 0; i < 200; i++)
         {
-            Program.Open();
+            Open();
             Run("press Play");
             if (ready?.Invoke() != false)
             {
@@ -26,7 +27,7 @@ public class GameTests
         Assert.Fail("no game was ready");
     }
 
-    // Clicks a platform of the kind on the still level above; false when none is in reach.
+    // Clicks a still platform of the kind a level up; false if none is in reach.
     static bool Hook(string kind, int frames = 40)
     {
         Vector3 p = Me.position, c = Camera.main.transform.position;
@@ -42,7 +43,7 @@ public class GameTests
     [Fact]
     public void MenuShowsOnePageAtATime()
     {
-        Program.Open();
+        Open();
         Run("press Settings");
         Assert.True(Find("SettingsPage").activeSelf && !Find("MainPage").activeSelf);
         Run("press Back", "press Help");
@@ -54,7 +55,7 @@ public class GameTests
     public void MusicButtonTogglesTheStoredFlag()
     {
         PlayerPrefs.DeleteAll();
-        Program.Open();
+        Open();
         Func<object> state = () => (PlayerPrefs.GetInt("Music"), Get<Text>("Music").color, Get<AudioSource>("UI").mute);
         Assert.Equal((1, Color.white, false), state());
         Run("press Settings", "press Music");
@@ -142,14 +143,20 @@ public class GameTests
     [Fact]
     public void AdsHideRestartAndHomeUntilTheAdEnds()
     {
-        Play(() =>
+        Func<bool> adRolled = () =>
         {
             Fall();
             return !Find("Restart").activeSelf;
-        });
+        };
+        Play(adRolled);
         Assert.False(Find("Home").activeSelf);
         Run("wait 65");
         Assert.True(Find("Restart").activeSelf && Find("Home").activeSelf);
+        Advertisement.ready = false;
+        Play(adRolled);
+        Run("wait 370");
+        Advertisement.ready = true;
+        Assert.True(Find("Home").activeSelf);
     }
 
     [Fact]
@@ -193,11 +200,11 @@ public class GameTests
     [Fact]
     public void BackgroundScrollsWithTimeAndThePlayer()
     {
-        Program.Open();
-        Assert.Equal(new Vector2(Time.time, Time.time) * 0.1f, Program.background.offsets["_MainTex"]);
+        Open();
+        Assert.Equal(new Vector2(Time.time, Time.time) * 0.1f, background.offsets["_MainTex"]);
         Play();
         Run("axis 1", "wait 1");
-        Vector2 offset = Program.background.offsets["_MainTex"];
+        Vector2 offset = background.offsets["_MainTex"];
         Assert.Equal(0.02f, offset.x - offset.y, 4);
         Assert.Equal(Time.time * 0.1f, offset.y);
     }
