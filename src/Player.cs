@@ -54,7 +54,7 @@ public class Player : MonoBehaviour
         }
 
         FireHook();
-        DrawHoook();
+        DrawHook();
         Pull();
 
         transform.Translate(Input.GetAxis("Horizontal") * 0.2f, 0f, 0f);
@@ -71,7 +71,7 @@ public class Player : MonoBehaviour
 
     }
 
-    private void DrawHoook()
+    private void DrawHook()
     {
 
         if (!attached)
