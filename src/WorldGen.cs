@@ -60,7 +60,7 @@ public class WorldGen : MonoBehaviour
         levelParent.transform.position = new Vector3(0, y);
         // Integer overload, so speed is 1, 2 or 3.
         float speed = Random.Range(1, 4);
-        bool fader = Random.Range(0, 2) == 1;
+        bool moving = Random.Range(0, 2) == 1;
         // Ten slots from x = -25 to 20 at 5-unit spacing, each filled two times in three.
         for(int i = -5; i < 5; i++)
         {
@@ -72,7 +72,7 @@ public class WorldGen : MonoBehaviour
                 
                 // Movement is per level: a chosen level sets every platform's speed; others stay
                 // still.
-                if(fader)
+                if(moving)
                 {
                     platform.GetComponent<Object>().setSpeed(speed);
 
